@@ -7,7 +7,7 @@ cd "$(dirname "$0")/.."
 mode=$1
 shift
 name=dpu08d18e88xq.cloudfront.net
-command -v openssl > /dev/null || (apt-get update && apt-get install -y openssl)
+command -v openssl curl > /dev/null || (apt-get update && apt-get install -y openssl curl)
 grep -q " $name\$" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts
 [ -f stubs/cert.pem ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$name" \
     -addext "subjectAltName=DNS:$name" -keyout stubs/key.pem -out stubs/cert.pem 2> /dev/null
