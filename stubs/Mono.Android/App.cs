@@ -162,11 +162,10 @@ namespace Android.App
         {
             var activity = (Activity)Activator.CreateInstance(intent.Type);
             activity.OnCreate(null);
-            var previous = Front;
-            Activities.Add(activity);
-            if (previous != null)
-                Callbacks.ForEach(c => c.OnActivityPaused(previous));
+            if (Front != null)
+                Callbacks.ForEach(c => c.OnActivityPaused(Front));
             Callbacks.ForEach(c => c.OnActivityResumed(activity));
+            Activities.Add(activity); // last, so that whoever sees it in front sees it resumed
         });
 
         internal static View Inflate(int layoutResID)
