@@ -21,7 +21,7 @@ for (string line; (line = Console.ReadLine()) != null && line != "quit"; Show())
 static void Do(string line)
 {
     var words = line.Split(' ', 2);
-    var list = Views(Host.Front.ContentView).OfType<ListView>().FirstOrDefault();
+    var list = Host.Front.FindViewById<ListView>(FlipFlix.Resource.Id.mylist);
     if (line == "back")
         Host.Front.OnBackPressed();
     else if (words[0] == "deeplink" && words.Length == 2)
@@ -33,8 +33,6 @@ static void Do(string line)
     else
         Console.WriteLine("no such row: " + line);
 }
-
-static IEnumerable<View> Views(View view) => view is ViewGroup group ? group.Children.SelectMany(Views).Prepend(view) : new[] { view };
 
 // Waits until two seconds of looks, taken on the app's main thread, give the same screen, then prints it.
 static void Show()
