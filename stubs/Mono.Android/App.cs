@@ -106,7 +106,7 @@ namespace Android.App
         public static readonly List<Activity> Activities = new List<Activity>();
         internal static readonly List<Application.IActivityLifecycleCallbacks> Callbacks = new List<Application.IActivityLifecycleCallbacks>();
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
-        static Assembly app;
+        static Type resource;
 
         public static Activity Front => Activities.LastOrDefault();
 
@@ -147,11 +147,11 @@ namespace Android.App
         /// <summary>Starts the app as a new process: the manifest, the [Application] class, then the MainLauncher activity.</summary>
         public static void Launch(Assembly assembly) => Run(() =>
         {
-            app = assembly;
             Activities.Clear();
             Callbacks.Clear();
             Xamarin.Essentials.AppInfo.PackageName = (string)XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")).Attribute("package");
-            var types = app.GetTypes();
+            var types = assembly.GetTypes();
+            resource = types.Single(t => t.Name == "Resource");
             var application = (Application)Activator.CreateInstance(types.Single(t => t.IsDefined(typeof(ApplicationAttribute))), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
             Start(new Intent(application, types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)));
@@ -170,11 +170,9 @@ namespace Android.App
 
         internal static View Inflate(int layoutResID)
         {
-            string name = Resource("Layout").GetFields().Single(f => (int)f.GetValue(null) == layoutResID).Name;
+            string name = resource.GetNestedType("Layout").GetFields().Single(f => (int)f.GetValue(null) == layoutResID).Name;
             return Build(XElement.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".xml")));
         }
-
-        static Type Resource(string kind) => app.GetTypes().Single(t => t.Name == "Resource").GetNestedType(kind);
 
         static View Build(XElement element)
         {
@@ -182,7 +180,7 @@ namespace Android.App
             var view = (View)Activator.CreateInstance(type);
             string id = (string)element.Attribute(XName.Get("id", "http://schemas.android.com/apk/res/android"));
             if (id != null)
-                view.Id = (int)Resource("Id").GetField(id.Replace("@+id/", "")).GetValue(null);
+                view.Id = (int)resource.GetNestedType("Id").GetField(id.Replace("@+id/", "")).GetValue(null);
             foreach (var child in element.Elements())
                 ((ViewGroup)view).AddView(Build(child));
             return view;
