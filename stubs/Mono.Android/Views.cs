@@ -108,7 +108,10 @@ namespace Android.Webkit
 {
     using Android.Views;
 
-    public interface IValueCallback { }
+    public interface IValueCallback
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
 
     public class WebSettings
     {
