@@ -94,7 +94,7 @@ public class AppTests
             row.FindViewById<TextView>(Resource.Id.labelName).Text,
             row.FindViewById<TextView>(Resource.Id.labelSub).Text,
             row.FindViewById<ImageView>(Resource.Id.imgProfilePic).Bitmap?.Height));
-        Assert.Equal(new (string, string, int?)[] { ("Harbour at dawn", "Harbour at dawn", 18), ("Mountain pass", "Mountain pass", 27), ("City lights", "City lights", null) }, rows);
+        Assert.Equal(new (string, string, int?)[] { ("Harbour at dawn", "Harbour at dawn", 18), ("Mountain pass", "Mountain pass", 27), ("City lights", "City lights", null), ("Night market", "Night market", null) }, rows);
     }
 
     [Fact]
