@@ -23,11 +23,11 @@ public class AppTests
     const string RemoteHost = "https://dpu08d18e88xq.cloudfront.net";
     static readonly string serverLog = Environment.GetEnvironmentVariable("SERVER_LOG");
 
-    // Launches the app as the start does; the server's default answer opens the list.
+    // Launches the app as the start does; the server's default answer opens the list, filled once the feed arrives.
     static flipflixdata LaunchToList()
     {
         Host.Launch(typeof(plixiact).Assembly);
-        Until(() => Host.Front is flipflixdata);
+        Until(() => Host.Front is flipflixdata list && list.FindViewById<ListView>(Resource.Id.mylist).Children.Count > 0);
         return (flipflixdata)Host.Front;
     }
 
@@ -81,6 +81,11 @@ public class AppTests
     [Fact]
     public void LaunchKeepsOrStoresAdjustIdAsksTheServerAndListsTheCatalogue()
     {
+        plixiact.vertical = "/missing"; // the feed request fails, and the list opens empty
+        Host.Launch(typeof(plixiact).Assembly);
+        Until(() => Host.Front is flipflixdata);
+        plixiact.vertical = "/videos";
+
         Preferences.Set("adjid", "stored before");
         LaunchToList();
         Assert.Equal("stored before", Preferences.Get("adjid", ""));
