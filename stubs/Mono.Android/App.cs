@@ -54,6 +54,8 @@ namespace Android.App
 
         public virtual void OnBackPressed() { }
 
+        protected virtual void OnDestroy() { }
+
         public void SetContentView(int layoutResID) => ContentView = Host.Inflate(layoutResID);
 
         public View FindViewById(int id) => ContentView?.FindViewById(id);

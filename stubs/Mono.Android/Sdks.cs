@@ -35,6 +35,8 @@ namespace Xamarin.Facebook.Ads
         public AdView(Context context, string placementId, AdSize adSize) { }
 
         public void LoadAd() => Loaded = true;
+
+        public void Destroy() => Loaded = false;
     }
 
     /// <summary>Loads a moment later on another thread, then tells the listener set by then, on the main thread.</summary>
@@ -50,6 +52,9 @@ namespace Xamarin.Facebook.Ads
         public void LoadAd() => Task.Delay(200).ContinueWith(_ => Android.App.Host.Run(() => listener?.OnAdLoaded(this)));
 
         public void Show() => Shown++;
+
+        /// <summary>A destroyed ad tells its listener nothing more.</summary>
+        public void Destroy() => listener = null;
     }
 }
 
