@@ -22,6 +22,11 @@ namespace Android.Views
         public List<View> Children = new List<View>();
 
         public void AddView(View child) => Children.Add(child);
+
+        public class LayoutParams
+        {
+            public const int MatchParent = -1;
+        }
     }
 
     public class LayoutInflater
